@@ -377,8 +377,9 @@ namespace Rockabilly.Common
 		{
 			try {
 				Process p = new Process();
-				// The URL is appended to the prefix exactly as given, with no escaping.
-				p.StartInfo = new ProcessStartInfo(EMAIL_CLIENT, EMAIL_URL_PREFIX + TELLFRIEND_URL);
+				// The URL is appended to the prefix exactly as given, with no escaping, and the
+				// quote that the prefix opens is closed after it.
+				p.StartInfo = new ProcessStartInfo(EMAIL_CLIENT, EMAIL_URL_PREFIX + TELLFRIEND_URL + "\"");
 				p.Start();
 			}
 			catch (Exception ex) {
@@ -390,7 +391,7 @@ namespace Rockabilly.Common
 		{
 			try {
 				Process p = new Process();
-				p.StartInfo = new ProcessStartInfo(EMAIL_CLIENT, EMAIL_URL_PREFIX + FEEDBACK_URL);
+				p.StartInfo = new ProcessStartInfo(EMAIL_CLIENT, EMAIL_URL_PREFIX + FEEDBACK_URL + "\"");
 				p.Start();
 			}
 			catch (Exception ex) {

@@ -80,7 +80,7 @@ namespace Rockabilly.Common
 				// An unreadable image stream is ignored, leaving the picture empty. A null stream
 				// also leaves it empty.
 				try {
-					pb.pictureBox_Advertisement.Image = new Bitmap(ImageStream);
+					pb.pictureBox_Advertisement.Image = Image.FromStream(ImageStream);
 				} catch {}
 			}
 			// URLs and visibility are applied only when the browser or mail client file was found

@@ -169,6 +169,7 @@ namespace Rockabilly.Common.Tests
 				Assert.Equal(clicks[i][1], File.ReadAllLines(log)[i]);
 			}
 			PressDone(box);
+			File.Delete(log);
 		}
 	}
 }

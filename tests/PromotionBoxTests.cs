@@ -118,20 +118,18 @@ namespace Rockabilly.Common.Tests
 			Label title = On(box, () => Get<Label>(box, "label_Title"));
 			Point start = On(box, () => box.Location);
 			Point pointer = On(box, () => title.PointToScreen(new Point(10, 10)));
-			Action<string, Point> mouse = (what, at) => On(box, () => {
+			// Sets the pointer, raises the mouse event on the title, and gives the box's location after it.
+			Func<string, Point, Point> mouse = (what, at) => On(box, () => {
 				Cursor.Position = at;
 				typeof(Control).GetMethod("OnMouse" + what, BindingFlags.NonPublic | BindingFlags.Instance)
 					.Invoke(title, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0) });
 				return box.Location;
 			});
-			mouse("Move", pointer + new Size(30, 20));
-			Assert.Equal(start, On(box, () => box.Location));
+			Assert.Equal(start, mouse("Move", pointer + new Size(30, 20)));
 			mouse("Down", pointer);
 			mouse("Move", pointer + new Size(40, 25));
-			mouse("Up", pointer + new Size(40, 25));
-			Assert.Equal(start + new Size(40, 25), On(box, () => box.Location));
-			mouse("Move", pointer + new Size(90, 90));
-			Assert.Equal(start + new Size(40, 25), On(box, () => box.Location));
+			Assert.Equal(start + new Size(40, 25), mouse("Up", pointer + new Size(40, 25)));
+			Assert.Equal(start + new Size(40, 25), mouse("Move", pointer + new Size(90, 90)));
 			PressDone(box);
 		}
 

@@ -57,12 +57,14 @@ namespace Rockabilly.Common
 			InitializeComponent();
 			Bitmap bm;
 			// Runs after InitializeComponent, which sets a resource background that this image
-			// replaces. The top-left pixel colour is treated as the backdrop. Matching
-			// TransparencyKey makes that colour see-through on the borderless form.
+			// replaces. The top-left pixel colour is treated as the backdrop, read before
+			// MakeTransparent changes it. Matching TransparencyKey makes that colour see-through
+			// on the borderless form.
 			bm = new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream("Promo.MessageScroller.png"));
-			bm.MakeTransparent(bm.GetPixel(0,0));
+			Color backdrop = bm.GetPixel(0,0);
+			bm.MakeTransparent(backdrop);
 			this.BackgroundImage = bm;
-			this.TransparencyKey = bm.GetPixel(0,0);
+			this.TransparencyKey = backdrop;
 		}
 		/// <summary>
 		/// Shows the promotion message to the user.
@@ -84,7 +86,7 @@ namespace Rockabilly.Common
 				} catch {}
 			}
 			// URLs and visibility are applied only when the browser or mail client file was found
-			// when the dialog was built.
+			// when the dialog was built; otherwise the buttons that would start it are hidden.
 			if (pb.CanBrowse) {
 				if (ShowPurchase) {
 					pb.button_Purchase.Visible = true;
@@ -107,6 +109,10 @@ namespace Rockabilly.Common
 				} else {
 					pb.button_Download2.Visible = false;
 				}
+			} else {
+				pb.button_Purchase.Visible = false;
+				pb.button_Download1.Visible = false;
+				pb.button_Download2.Visible = false;
 			}
 			if (pb.CanEmail) {
 				if (TellFriend_URL.Length>0) {
@@ -121,9 +127,14 @@ namespace Rockabilly.Common
 				} else {
 					pb.button_Feedback.Visible = false;
 				}
+			} else {
+				pb.button_TellFriend.Visible = false;
+				pb.button_Feedback.Visible = false;
 			}
-			// This blocks until the dialog is closed, for example by Done.
+			// This blocks until the dialog is closed, for example by Done. A closed modal dialog
+			// is only hidden, so it is disposed here.
 			pb.ShowDialog();
+			pb.Dispose();
 		}
 
 		#endregion
@@ -341,6 +352,7 @@ namespace Rockabilly.Common
 				Process p = new Process();
 				p.StartInfo = new ProcessStartInfo(WEB_BROWSER, "http://store5.esellerate.net/store/catalog.aspx?s=STORE_ID&pc=");
 				p.Start();
+				p.Dispose();
 			}
 			catch (Exception ex) {
 				// A launch failure shows the full exception text instead of leaving the click
@@ -355,6 +367,7 @@ namespace Rockabilly.Common
 				Process p = new Process();
 				p.StartInfo = new ProcessStartInfo(WEB_BROWSER, DOWNLOAD1_URL);
 				p.Start();
+				p.Dispose();
 			}
 			catch (Exception ex) {
 				MessageBox.Show(ex.ToString());
@@ -367,6 +380,7 @@ namespace Rockabilly.Common
 				Process p = new Process();
 				p.StartInfo = new ProcessStartInfo(WEB_BROWSER, DOWNLOAD2_URL);
 				p.Start();
+				p.Dispose();
 			}
 			catch (Exception ex) {
 				MessageBox.Show(ex.ToString());
@@ -381,6 +395,7 @@ namespace Rockabilly.Common
 				// quote that the prefix opens is closed after it.
 				p.StartInfo = new ProcessStartInfo(EMAIL_CLIENT, EMAIL_URL_PREFIX + TELLFRIEND_URL + "\"");
 				p.Start();
+				p.Dispose();
 			}
 			catch (Exception ex) {
 				MessageBox.Show(ex.ToString());
@@ -393,6 +408,7 @@ namespace Rockabilly.Common
 				Process p = new Process();
 				p.StartInfo = new ProcessStartInfo(EMAIL_CLIENT, EMAIL_URL_PREFIX + FEEDBACK_URL + "\"");
 				p.Start();
+				p.Dispose();
 			}
 			catch (Exception ex) {
 				MessageBox.Show(ex.ToString());

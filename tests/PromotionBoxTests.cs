@@ -90,6 +90,8 @@ namespace Rockabilly.Common.Tests
 			Assert.Equal("Summer Sale", On(box, () => Get<Label>(box, "label_Title").Text));
 			Assert.Equal("Half price this week.", On(box, () => Get<Label>(box, "label_Advertisement").Text));
 			Assert.Equal(new Size(30, 20), On(box, () => Get<PictureBox>(box, "pictureBox_Advertisement").Image.Size));
+			Color backdrop = new Bitmap(typeof(PromotionBox).Assembly.GetManifestResourceStream("Promo.MessageScroller.png")).GetPixel(0, 0);
+			Assert.Equal(backdrop, On(box, () => box.TransparencyKey));
 			PressDone(box);
 		}
 
@@ -145,6 +147,17 @@ namespace Rockabilly.Common.Tests
 			box = Show(null, false, "", "", "", "", "", "");
 			Assert.All(names, name => Assert.False(On(box, () => Get<Button>(box, name).Visible), name));
 			PressDone(box);
+			// Without the browser and the mail client, no button that would start one shows.
+			string programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+			string[] programs = { programFiles + @"\Internet Explorer\iexplore.exe", programFiles + @"\Outlook Express\msimn.exe" };
+			foreach (string program in programs) File.Move(program, program + ".away");
+			try {
+				box = Show();
+				Assert.All(names, name => Assert.False(On(box, () => Get<Button>(box, name).Visible), name));
+				PressDone(box);
+			} finally {
+				foreach (string program in programs) File.Move(program + ".away", program);
+			}
 		}
 
 		[Fact]
